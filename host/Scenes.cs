@@ -45,9 +45,9 @@ public static class Scenes
             }
         }
 
-        Transform scroll = Ui("Scroll_PartsList", Ui("Panel_Parts", canvas));
-        Ui("Scrollbar Vertical", scroll, typeof(Scrollbar));
-        Ui("Image_PartsSelector", Content(scroll.name, scroll.parent), typeof(Image));
+        Transform content = Content("Scroll_PartsList", Ui("Panel_Parts", canvas));
+        Ui("Image_PartsSelector", content, typeof(Image));
+        Ui("Scrollbar Vertical", content.parent.parent, typeof(Scrollbar));
 
         Transform color = Ui("Panel_Color", canvas);
         ColorPicker picker = Ui("PresetColorPicker", color, typeof(ColorPicker)).GetComponent<ColorPicker>();
@@ -214,8 +214,7 @@ public static class Scenes
     // A scroll list NAME/Viewport/Content; returns the Content.
     static Transform Content(string name, Transform parent)
     {
-        Transform scroll = parent.Find(name) ?? Ui(name, parent);
-        return Ui("Content", Ui("Viewport", scroll));
+        return Ui("Content", Ui("Viewport", Ui(name, parent)));
     }
 
     static Sprite Art(string name)

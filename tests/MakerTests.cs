@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -144,18 +143,12 @@ public class MakerTests : Play
     {
         Run("click Button_Option_Color", "click Button_PartsType1_Hair", "click Button_Option_Color");
         Assert.Equal("Label \"Reverse\" Label \"Color =\" Text \"Color 1\" Text \"Color 2\" Text \"Color 3\" Text \"Reset\"", Labels());
-        CultureInfo culture = CultureInfo.CurrentUICulture;
-        CultureInfo.CurrentUICulture = new CultureInfo("ko-KR");
-        try
+        Korean(() =>
         {
             Program.Start(dir);
             Run("click Button_PartsType1_Hair", "click Button_Option_Color");
             Assert.Equal("Label \"반전\" Label \"색 맞춤\" Text \"색상 1\" Text \"색상 2\" Text \"색상 3\" Text \"초기화\"", Labels());
-        }
-        finally
-        {
-            CultureInfo.CurrentUICulture = culture;
-        }
+        });
     }
 
     static string Labels()

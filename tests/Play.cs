@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -58,6 +59,21 @@ public abstract class Play : IDisposable
     protected static void SaveCharacter(string name)
     {
         Run("click Button_Option_Setting", "type InputField_Save " + name, "click Button_SaveCharacter");
+    }
+
+    // Runs the lines on a Korean system, as its UI culture tells.
+    protected static void Korean(Action run)
+    {
+        CultureInfo culture = CultureInfo.CurrentUICulture;
+        CultureInfo.CurrentUICulture = new CultureInfo("ko-KR");
+        try
+        {
+            run();
+        }
+        finally
+        {
+            CultureInfo.CurrentUICulture = culture;
+        }
     }
 
     protected static void MoveScene(string button)
