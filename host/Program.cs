@@ -32,11 +32,11 @@ public static class Program
         }
     }
 
-    // DIR is the data path and the persistent data path; DIR/Save ships with an installed game.
+    // DIR is the data path and the persistent data path, which the engine makes.
     public static void Start(string dir)
     {
         Application.dataPath = Application.persistentDataPath = Path.GetFullPath(dir);
-        Directory.CreateDirectory(Path.Combine(dir, "Save"));
+        Directory.CreateDirectory(dir);
         Engine.Register("CharacterMaker", () => Load("CharacterMaker", Scenes.CharacterMaker));
         Engine.Register("PhotoStudio", () => Load("PhotoStudio", Scenes.PhotoStudio));
         Engine.Begin("CharacterMaker");

@@ -88,7 +88,7 @@ public static class CommonModule
                 loadSprite = Resources.Load<Sprite>("PartsImage/" + partsType.ToString() + "/" + partsName + "_" + i.ToString());
             }
             Transform tfCharacterImage = GameObject.Find(characterImageName).transform.Find("Character_" + partsType.ToString() + "_" + i.ToString());
-            if (loadSprite != null)
+            if (loadSprite != null && tfCharacterImage != null)
             {
                 tfCharacterImage.GetComponent<SpriteRenderer>().sprite = loadSprite;
             }

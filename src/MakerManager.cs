@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
@@ -535,7 +536,8 @@ public class MakerManager : MonoBehaviour
             palette = PlayerPrefs.GetString("PaletteColor", string.Empty);
         }
 
-        // The format is records separated by "/", each "r_g_b" with floats from 0 to 1. The Split
+        // The format is records separated by "/", each "r_g_b" with floats from 0 to 1, written
+        // with a dot on every locale. The Split
         // calls and float.Parse depend on exactly this layout.
         string[] paletteRecord = palette.Split('/');
 
@@ -549,9 +551,9 @@ public class MakerManager : MonoBehaviour
             // index throw.
             hsv = paletteRecord[i].Split('_');
             Color set = new Color(
-                float.Parse(hsv[0]),
-                float.Parse(hsv[1]),
-                float.Parse(hsv[2])
+                float.Parse(hsv[0], CultureInfo.InvariantCulture),
+                float.Parse(hsv[1], CultureInfo.InvariantCulture),
+                float.Parse(hsv[2], CultureInfo.InvariantCulture)
                 );
             t.GetComponent<Image>().color = set;
             t.GetComponent<Button>().onClick.AddListener(delegate { SelectPaletteColor(); });
@@ -567,7 +569,7 @@ public class MakerManager : MonoBehaviour
         if (palette != string.Empty) palette += "/";
         // Appends one record in the same "r_g_b" format LoadPaletteColor parses. The separator is
         // added only when something already exists.
-        save = palette + _colorPicker.color.r + "_" + _colorPicker.color.g + "_" + _colorPicker.color.b;
+        save = palette + _colorPicker.color.r.ToString(CultureInfo.InvariantCulture) + "_" + _colorPicker.color.g.ToString(CultureInfo.InvariantCulture) + "_" + _colorPicker.color.b.ToString(CultureInfo.InvariantCulture);
         PlayerPrefs.SetString("PaletteColor", save);
 
         // The new button's index is the count before Instantiate, so it takes the next grid cell
@@ -651,7 +653,7 @@ public class MakerManager : MonoBehaviour
                 CommonModule.SetContentsPosition(_content_Palette.GetChild(i), i, 2, 1.0f);
                 if (save != string.Empty) save += "/";
                 Color saveColor = _content_Palette.GetChild(i).GetComponent<Image>().color;
-                save += saveColor.r + "_" + saveColor.g + "_" + saveColor.b;
+                save += saveColor.r.ToString(CultureInfo.InvariantCulture) + "_" + saveColor.g.ToString(CultureInfo.InvariantCulture) + "_" + saveColor.b.ToString(CultureInfo.InvariantCulture);
             }
             CommonModule.SetContentSize(_content_Palette, _content_Palette.childCount, 2, _prefabs_Palette_Color.GetComponent<RectTransform>().sizeDelta.y + 1.0f);
             PlayerPrefs.SetString("PaletteColor", save);

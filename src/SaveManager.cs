@@ -43,14 +43,14 @@ public class SaveManager : MonoBehaviour {
 		{
 			case RuntimePlatform.Android :	case RuntimePlatform.IPhonePlayer:
 				// On mobile, saves go in the app's persistent data folder. Elsewhere they go in a
-				// Save folder under the data path, and Directory.GetFiles needs that folder to
-				// exist.
+				// Save folder under the data path, made below if it is missing.
 				SavePath = Application.persistentDataPath + "/";
 				break;
 			default:
 				SavePath = Application.dataPath + "/Save/";
 				break;
 		}
+		Directory.CreateDirectory(SavePath);
 
 		_panel_Stop = GameObject.Find("Canvas").transform.Find("Panel_Stop");
 		_button_O = _panel_Stop.Find("Panel_MessageBox").Find("Button_O");

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -106,6 +107,8 @@ public class MakerTests : Play
     [Fact]
     public void PaletteSavesSelectsDeletesAndResetsSwatches()
     {
+        // On a system that writes decimals with a comma.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Run("click Button_Option_Color");
         Assert.Equal(17, Lines("Scroll_Palette/Viewport/Content").Length);
         Run("pick 1 2 3", "click Button_Palette_Save");

@@ -15,7 +15,9 @@ public abstract class Play : IDisposable
     protected readonly string dir = Directory.CreateTempSubdirectory("play").FullName;
     protected readonly StringWriter output = new StringWriter();
     readonly TextWriter console = Console.Out;
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
+    // The data folder starts without its Save folder, as on a first start.
     protected Play()
     {
         Console.SetOut(output);
@@ -25,6 +27,7 @@ public abstract class Play : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
+        CultureInfo.CurrentCulture = culture;
         Directory.Delete(dir, true);
     }
 
