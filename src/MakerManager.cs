@@ -92,19 +92,17 @@ public class MakerManager : MonoBehaviour
         _content_Palette = _panel_Color.Find("Scroll_Palette").Find("Viewport").Find("Content");
         _button_Palette_Delete = _panel_Color.Find("Button_Palette_Delete").GetComponent<Image>();
 
-        Parts xml_parts;
         XmlDocument xmlDoc = new XmlDocument();
         // Each child of the root must be named after a PartsType. The match ignores case, and an
         // unknown name makes Enum.Parse throw.
-        TextAsset textAsset = (TextAsset)Resources.Load("XML/PartsList");
-        xmlDoc.LoadXml(textAsset.text);
+        xmlDoc.LoadXml(Resources.Load<TextAsset>("XML/PartsList").text);
         XmlElement root = xmlDoc.DocumentElement;
-        for (int permitCount = 0; permitCount < root.ChildNodes.Count; permitCount++)
+        for (int i = 0; i < root.ChildNodes.Count; i++)
         {
-            CommonModule.PartsType partsType = (CommonModule.PartsType)System.Enum.Parse(typeof(CommonModule.PartsType), root.ChildNodes[permitCount].Name, true);
+            CommonModule.PartsType partsType = (CommonModule.PartsType)System.Enum.Parse(typeof(CommonModule.PartsType), root.ChildNodes[i].Name, true);
 
             PartsLists[(int)partsType] = new Dictionary<string, Parts>();
-            foreach (XmlElement child in root.ChildNodes[permitCount])
+            foreach (XmlElement child in root.ChildNodes[i])
             {
                 string name = child.Name;
                 bool boolReversal = false;
@@ -119,10 +117,9 @@ public class MakerManager : MonoBehaviour
                             break;
                     }
                 }
-                xml_parts = new Parts(name, boolReversal);
                 // Dictionary.Add throws if two parts of one type share an element name.
                 // Enumeration order fixes the order of buttons in the part list.
-                PartsLists[(int)partsType].Add(name, xml_parts);
+                PartsLists[(int)partsType].Add(name, new Parts(name, boolReversal));
             }
         }
         xmlDoc = null;
@@ -323,8 +320,7 @@ public class MakerManager : MonoBehaviour
                 // (7-3-3)/(7-4) = 1/3.
                 int rMax = (_content_Parts.childCount - 2) / 6 + 1;
                 int rSelect = (i - 1) / 6 + 1;
-                float scrollValue = (float.Parse(rMax.ToString()) - 3.0f - float.Parse(rSelect.ToString())) / (float.Parse(rMax.ToString()) - 4.0f);
-                _scrollbar_Parts.value = scrollValue;
+                _scrollbar_Parts.value = (rMax - 3.0f - rSelect) / (rMax - 4.0f);
                 break;
             }
         }
@@ -525,7 +521,6 @@ public class MakerManager : MonoBehaviour
             }
         }
 
-        string[] hsv;
         string palette = PlayerPrefs.GetString("PaletteColor", string.Empty);
         // An empty or missing string means there is no palette. This includes a palette saved
         // empty after its last color was deleted, so the defaults come back on the next load.
@@ -549,13 +544,12 @@ public class MakerManager : MonoBehaviour
             CommonModule.SetContentsPosition(t, i, 2, 1.0f);
             // Parsed values go straight into Color, so a malformed record makes float.Parse or the
             // index throw.
-            hsv = paletteRecord[i].Split('_');
-            Color set = new Color(
-                float.Parse(hsv[0], CultureInfo.InvariantCulture),
-                float.Parse(hsv[1], CultureInfo.InvariantCulture),
-                float.Parse(hsv[2], CultureInfo.InvariantCulture)
+            string[] rgb = paletteRecord[i].Split('_');
+            t.GetComponent<Image>().color = new Color(
+                float.Parse(rgb[0], CultureInfo.InvariantCulture),
+                float.Parse(rgb[1], CultureInfo.InvariantCulture),
+                float.Parse(rgb[2], CultureInfo.InvariantCulture)
                 );
-            t.GetComponent<Image>().color = set;
             t.GetComponent<Button>().onClick.AddListener(delegate { SelectPaletteColor(); });
             t.name = "Button_Palette_Color_" + i;
         }

@@ -372,11 +372,6 @@ namespace UnityEngine
     // file (an image) a Sprite, each named after its file.
     public static class Resources
     {
-        public static Object Load(string path)
-        {
-            return Load<Object>(path);
-        }
-
         public static T Load<T>(string path) where T : Object
         {
             string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
