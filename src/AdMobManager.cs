@@ -29,11 +29,8 @@ public class AdMobManager : MonoBehaviour
 
     public void RequestBannerAd()
     {
-        string adUnitId = string.Empty;
         // Only the Android unit id is ever used. ios_banner_id is never read.
-        adUnitId = android_banner_id;
-
-        bannerView = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Top);
+        bannerView = new BannerView(android_banner_id, AdSize.SmartBanner, AdPosition.Top);
 
         AdRequest request = new AdRequest.Builder().Build();
 

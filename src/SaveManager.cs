@@ -424,8 +424,7 @@ public class SaveManager : MonoBehaviour {
 
 		// CreateNewCharacter returns the name of the new object, which then receives the parts of
 		// the selected file.
-		string g = GetComponent<StudioManager>().CreateNewCharacter(_sCharName, true);
-		LoadCharacterData(g, _sCharName);
+		LoadCharacterData(GetComponent<StudioManager>().CreateNewCharacter(_sCharName, true), _sCharName);
 	}
 
 	//Save Character XML
@@ -778,12 +777,12 @@ public class SaveManager : MonoBehaviour {
 		XmlElement xRoot = xDoc.DocumentElement;
 
 		//Load Character
-		foreach (XmlElement xElement1 in xRoot.ChildNodes)
+		foreach (XmlElement xElement in xRoot.ChildNodes)
 		{
-			switch(xElement1.Name)
+			switch(xElement.Name)
 			{
 				case "Character":
-					foreach(XmlElement xNode in xElement1)
+					foreach(XmlElement xNode in xElement)
 					{
 						//Character Parts
 						string _sCharacterName = string.Empty;
