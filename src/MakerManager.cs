@@ -381,7 +381,7 @@ public class MakerManager : MonoBehaviour
             case CommonModule.PartsType.Rear:
             case CommonModule.PartsType.Tail:
             case CommonModule.PartsType.Ahoge:
-                _panel_Color.transform.Find("Toggle_Coincidence").gameObject.SetActive(true);
+                _panel_Color.Find("Toggle_Coincidence").gameObject.SetActive(true);
                 // The hair toggle is shown as on only when every hairImage renderer has the same
                 // color as hairImage[0]. With fewer than two entries, the loop leaves the toggle
                 // unchanged.
@@ -389,22 +389,22 @@ public class MakerManager : MonoBehaviour
                 {
                     if (hairImage[0].GetComponent<SpriteRenderer>().color != hairImage[i].GetComponent<SpriteRenderer>().color)
                     {
-                        _panel_Color.transform.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn = false;
+                        _panel_Color.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn = false;
                         break;
                     }
-                    else if (i == hairImage.Length - 1) _panel_Color.transform.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn = true;
+                    else if (i == hairImage.Length - 1) _panel_Color.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn = true;
                 }
                 break;
             case CommonModule.PartsType.Pupil:
-                _panel_Color.transform.Find("Toggle_Coincidence").gameObject.SetActive(true);
+                _panel_Color.Find("Toggle_Coincidence").gameObject.SetActive(true);
                 if (pupilImage[0].GetComponent<SpriteRenderer>().color == pupilImage[1].GetComponent<SpriteRenderer>().color)
                 {
-                    _panel_Color.transform.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn = true;
+                    _panel_Color.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn = true;
                 }
-                else _panel_Color.transform.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn = false;
+                else _panel_Color.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn = false;
                 break;
             default:
-                _panel_Color.transform.Find("Toggle_Coincidence").gameObject.SetActive(false);
+                _panel_Color.Find("Toggle_Coincidence").gameObject.SetActive(false);
                 break;
         }
 
@@ -704,7 +704,7 @@ public class MakerManager : MonoBehaviour
     public void CoincidenceColor()
     {
         // Applies only when the toggle is turned on. Turning it off leaves the colors as they are.
-        if (_panel_Color.transform.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn == true)
+        if (_panel_Color.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn == true)
         {
             switch (selectedPartsType)
             {
@@ -749,7 +749,7 @@ public class MakerManager : MonoBehaviour
             case CommonModule.PartsType.Tail:
             case CommonModule.PartsType.Ahoge:
                 // Only slot 1 drives the linked hair color, and only while the match toggle is on.
-                if (iNum == 1 && _panel_Color.transform.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn == true)
+                if (iNum == 1 && _panel_Color.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn == true)
                 {
                     for (int i = 0; i < hairImage.Length; i++)
                     {
@@ -758,7 +758,7 @@ public class MakerManager : MonoBehaviour
                 }
                 break;
             case CommonModule.PartsType.Pupil:
-                if (_panel_Color.transform.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn == true && _selectedColorNumber != 3)
+                if (_panel_Color.Find("Toggle_Coincidence").GetComponent<Toggle>().isOn == true && _selectedColorNumber != 3)
                 {
                     for (int i = 0; i < pupilImage.Length; i++)
                     {

@@ -343,7 +343,7 @@ public class SaveManager : MonoBehaviour {
 		CommonModule.ResetCharacterImage("CharacterPreview");
 
 		if(_inputfield_Save != null)
-			_inputfield_Save.GetComponent<InputField>().text = string.Empty;
+			_inputfield_Save.text = string.Empty;
 	}
 
 	//Select and load file
@@ -623,7 +623,7 @@ public class SaveManager : MonoBehaviour {
 			Obj.GetComponent<Button>().onClick.AddListener(() => {	SelectStudioFile(fileName);	});
 		}
 
-		_inputfield_Studio.GetComponent<InputField>().text = string.Empty;
+		_inputfield_Studio.text = string.Empty;
 	}
 
 	//Reset Stage Function
@@ -725,7 +725,7 @@ public class SaveManager : MonoBehaviour {
 			// The selector frame shares this parent but is not a character, so it is not saved.
 			if(_characterImages.GetChild(i).name != "Image_CharacterSelector")
 			{
-				Transform trsCharacter = _characterImages.GetChild(i).transform;
+				Transform trsCharacter = _characterImages.GetChild(i);
 
 				//Character Data
 				XmlElement xCharacterInfo = xDoc.CreateElement("CharacterInfo");
