@@ -8,12 +8,9 @@ public static class CommonModule
 
     public static string SplitString(string FullString, string Seperator, int number)
     {
-        string[] strTemp;
         // The separator must be exactly one character, or char.Parse throws. An index past the
         // last piece throws IndexOutOfRangeException.
-        strTemp = FullString.Split(char.Parse(Seperator));
-
-        return strTemp[number];
+        return FullString.Split(char.Parse(Seperator))[number];
     }
 
     public static string FindPartsName(PartsType partsType)
