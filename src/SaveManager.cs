@@ -810,8 +810,7 @@ public class SaveManager : MonoBehaviour {
 						// built from. A character is rebuilt only while that file still exists.
 						if(System.IO.File.Exists(SavePath + CommonModule.SplitString(_sCharacterName, ".", 0) + ".chr"))
 						{
-							string _objChar = GetComponent<StudioManager>().CreateNewCharacter(_sCharacterName, false);
-							LoadCharacterData(_objChar, CommonModule.SplitString(_sCharacterName, ".", 0));
+							LoadCharacterData(GetComponent<StudioManager>().CreateNewCharacter(_sCharacterName, false), CommonModule.SplitString(_sCharacterName, ".", 0));
 							Transform _trs = GameObject.Find(_sCharacterName).transform;
 							Vector2 newPos = new Vector2(0f, 0f);
 
