@@ -146,12 +146,11 @@ public class MakerTests : Play
     {
         Run("click Button_Option_Color", "click Button_PartsType1_Hair", "click Button_Option_Color");
         Assert.Equal("Label \"Reverse\" Label \"Color =\" Text \"Color 1\" Text \"Color 2\" Text \"Color 3\" Text \"Reset\"", Labels());
-        Korean(() =>
-        {
-            Program.Start(dir);
-            Run("click Button_PartsType1_Hair", "click Button_Option_Color");
-            Assert.Equal("Label \"반전\" Label \"색 맞춤\" Text \"색상 1\" Text \"색상 2\" Text \"색상 3\" Text \"초기화\"", Labels());
-        });
+        // On a Korean system, as its UI culture tells.
+        CultureInfo.CurrentUICulture = new CultureInfo("ko-KR");
+        Program.Start(dir);
+        Run("click Button_PartsType1_Hair", "click Button_Option_Color");
+        Assert.Equal("Label \"반전\" Label \"색 맞춤\" Text \"색상 1\" Text \"색상 2\" Text \"색상 3\" Text \"초기화\"", Labels());
     }
 
     static string Labels()

@@ -16,6 +16,7 @@ public abstract class Play : IDisposable
     protected readonly StringWriter output = new StringWriter();
     readonly TextWriter console = Console.Out;
     readonly CultureInfo culture = CultureInfo.CurrentCulture;
+    readonly CultureInfo uiCulture = CultureInfo.CurrentUICulture;
 
     // The data folder starts without its Save folder, as on a first start.
     protected Play()
@@ -28,6 +29,7 @@ public abstract class Play : IDisposable
     {
         Console.SetOut(console);
         CultureInfo.CurrentCulture = culture;
+        CultureInfo.CurrentUICulture = uiCulture;
         Directory.Delete(dir, true);
     }
 
@@ -62,21 +64,6 @@ public abstract class Play : IDisposable
     protected static void SaveCharacter(string name)
     {
         Run("click Button_Option_Setting", "type InputField_Save " + name, "click Button_SaveCharacter");
-    }
-
-    // Runs the lines on a Korean system, as its UI culture tells.
-    protected static void Korean(Action run)
-    {
-        CultureInfo culture = CultureInfo.CurrentUICulture;
-        CultureInfo.CurrentUICulture = new CultureInfo("ko-KR");
-        try
-        {
-            run();
-        }
-        finally
-        {
-            CultureInfo.CurrentUICulture = culture;
-        }
     }
 
     protected static void MoveScene(string button)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -86,13 +87,12 @@ public class SaveTests : Play
     [Fact]
     public void MessagesAreKoreanOnAKoreanSystem()
     {
-        Korean(() =>
-        {
-            SaveCharacter("");
-            Assert.Equal("Text_Message \"이름이 입력되지 않았습니다. \\n 이름을 입력해 주세요.\"", Line("Text_Message"));
-            Run("click Button_X", "click Button_Quit");
-            Assert.Equal("Text_Message \"정말 종료하시겠습니까?\"", Line("Text_Message"));
-        });
+        // On a Korean system, as its UI culture tells.
+        CultureInfo.CurrentUICulture = new CultureInfo("ko-KR");
+        SaveCharacter("");
+        Assert.Equal("Text_Message \"이름이 입력되지 않았습니다. \\n 이름을 입력해 주세요.\"", Line("Text_Message"));
+        Run("click Button_X", "click Button_Quit");
+        Assert.Equal("Text_Message \"정말 종료하시겠습니까?\"", Line("Text_Message"));
     }
 }
 
