@@ -532,8 +532,7 @@ public class MakerManager : MonoBehaviour
         }
 
         // The format is records separated by "/", each "r_g_b" with floats from 0 to 1, written
-        // with a dot on every locale. The Split
-        // calls and float.Parse depend on exactly this layout.
+        // by PaletteRecord. The Split calls and float.Parse depend on exactly this layout.
         string[] paletteRecord = palette.Split('/');
 
         CommonModule.SetContentSize(_content_Palette, paletteRecord.Length, 2, _prefabs_Palette_Color.GetComponent<RectTransform>().sizeDelta.y + 1.0f);
@@ -563,7 +562,7 @@ public class MakerManager : MonoBehaviour
         if (palette != string.Empty) palette += "/";
         // Appends one record in the same "r_g_b" format LoadPaletteColor parses. The separator is
         // added only when something already exists.
-        save = palette + _colorPicker.color.r.ToString(CultureInfo.InvariantCulture) + "_" + _colorPicker.color.g.ToString(CultureInfo.InvariantCulture) + "_" + _colorPicker.color.b.ToString(CultureInfo.InvariantCulture);
+        save = palette + PaletteRecord(_colorPicker.color);
         PlayerPrefs.SetString("PaletteColor", save);
 
         // The new button's index is the count before Instantiate, so it takes the next grid cell
@@ -577,6 +576,11 @@ public class MakerManager : MonoBehaviour
         t.name = "Button_Palette_Color_" + count;
         CommonModule.SetContentSize(_content_Palette, _content_Palette.childCount, 2, _prefabs_Palette_Color.GetComponent<RectTransform>().sizeDelta.y + 1.0f);
         DeletePaletteColor(true);
+    }
+    // One palette record, "r_g_b", written with a dot on every locale.
+    static string PaletteRecord(Color color)
+    {
+        return color.r.ToString(CultureInfo.InvariantCulture) + "_" + color.g.ToString(CultureInfo.InvariantCulture) + "_" + color.b.ToString(CultureInfo.InvariantCulture);
     }
     public void DeletePaletteColor(bool bOff)
     {
@@ -647,7 +651,7 @@ public class MakerManager : MonoBehaviour
                 CommonModule.SetContentsPosition(_content_Palette.GetChild(i), i, 2, 1.0f);
                 if (save != string.Empty) save += "/";
                 Color saveColor = _content_Palette.GetChild(i).GetComponent<Image>().color;
-                save += saveColor.r.ToString(CultureInfo.InvariantCulture) + "_" + saveColor.g.ToString(CultureInfo.InvariantCulture) + "_" + saveColor.b.ToString(CultureInfo.InvariantCulture);
+                save += PaletteRecord(saveColor);
             }
             CommonModule.SetContentSize(_content_Palette, _content_Palette.childCount, 2, _prefabs_Palette_Color.GetComponent<RectTransform>().sizeDelta.y + 1.0f);
             PlayerPrefs.SetString("PaletteColor", save);
